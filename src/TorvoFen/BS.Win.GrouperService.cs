@@ -4,7 +4,7 @@ using System.Xml;
 using System.IO;
 using System.Threading.Tasks;
 using System.Data;
-using ScriptaUtil;
+using ZendatixUtil;
 using System.Xml.Linq;
 using System.Windows.Forms;
 using BeterSysUtil;
@@ -160,18 +160,18 @@ namespace TorvoFen
         {
             if (m_GrouperCert == "")
             {
-                ScriptaMessageBoxNew.Show("UZI nummer servercertificaat is niet gevuld, procedure afgebroken", "", MessageBoxButtons.OK, MessageBoxIcon.None, true, "", "n/a");
+                ZendatixMessageBoxNew.Show("UZI nummer servercertificaat is niet gevuld, procedure afgebroken", "", MessageBoxButtons.OK, MessageBoxIcon.None, true, "", "n/a");
                 return false;
             }
             if (m_GrouperURA == "")
             {
-                ScriptaMessageBoxNew.Show("URA code (UZI register abonneecode) nog niet gevuld", "", MessageBoxButtons.OK, MessageBoxIcon.None, true, "", "n/a");
+                ZendatixMessageBoxNew.Show("URA code (UZI register abonneecode) nog niet gevuld", "", MessageBoxButtons.OK, MessageBoxIcon.None, true, "", "n/a");
                 return false;
             }
             if (RequestNumber == 0)
 
             {
-                ScriptaMessageBoxNew.Show("RequestNumber is niet gezet, procedure is afgebroken", "", MessageBoxButtons.OK, MessageBoxIcon.None, true, "", "n/a");
+                ZendatixMessageBoxNew.Show("RequestNumber is niet gezet, procedure is afgebroken", "", MessageBoxButtons.OK, MessageBoxIcon.None, true, "", "n/a");
                 return false;
             }
 
@@ -337,7 +337,7 @@ namespace TorvoFen
                 // string. Productie holds the inverse of Test, written as "True" or "False".
                 await Formulieren.RunSQLAsync("Insert into BS" + Program.VestigingString + "GrouperRequests " +
                 "(RequestNumber, Request, Gebruiker, Datum, ZorgTrajectNummer, ZorgSubTrajectNummer, PatientNummer, Productie, SoapAction) values (" +
-                RequestNumber.ToString() + ",'" + _SqlTekst(l_DocumentString) + "', '" + _SqlTekst(Gebruiker) + "', " + ScriptaMySql.MaakMySqlDatumTijd(DateTime.Now, true) + ", " +
+                RequestNumber.ToString() + ",'" + _SqlTekst(l_DocumentString) + "', '" + _SqlTekst(Gebruiker) + "', " + ZendatixMySql.MaakMySqlDatumTijd(DateTime.Now, true) + ", " +
                 ZorgTrajectNummer.ToString() + ", " + ZorgSubTrajectNummer.ToString() + "," +
                 PatientNummerString + ", " + (!Test).ToString() + ", '" + SOAPAction + "'); ", true);
             }
@@ -579,7 +579,7 @@ namespace TorvoFen
             // continues.
             if (ZorgSubTrajectNummer == 0)
             {
-                ScriptaMessageBoxNew.Show("ZorgSubTrajectNummer is nul. Dit is een fout, waarschuw Voorbeeld Software!", "", MessageBoxButtons.OK, MessageBoxIcon.None, true, "", "n/a");
+                ZendatixMessageBoxNew.Show("ZorgSubTrajectNummer is nul. Dit is een fout, waarschuw Voorbeeld Software!", "", MessageBoxButtons.OK, MessageBoxIcon.None, true, "", "n/a");
             }
 
             XmlElement l_Code = m_Document.CreateElement("code", m_Namespace);
@@ -723,7 +723,7 @@ namespace TorvoFen
             }
             catch
             {
-                ScriptaMessageBoxNew.Show("Geen zorgsubtraject ?", "", MessageBoxButtons.OK, MessageBoxIcon.None, true, "", "n/a");
+                ZendatixMessageBoxNew.Show("Geen zorgsubtraject ?", "", MessageBoxButtons.OK, MessageBoxIcon.None, true, "", "n/a");
                 l_VerantwoordelijkSpecialisme.SetAttribute("code", "0310");
             }
 

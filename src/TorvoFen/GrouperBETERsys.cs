@@ -5,7 +5,7 @@ using System.Net;
 using System.Net.Security;
 using System.Security.Cryptography.X509Certificates;
 using System.Windows.Forms;
-using ScriptaUtil;
+using ZendatixUtil;
 using BeterSysUtil;
 using System.Data.SqlClient;
 using System.Threading.Tasks;
@@ -18,6 +18,8 @@ namespace TorvoFen
         private static DataTable dtZorgTrajecten           = new DataTable();
         public static List<string> pubListMessages;
         public static bool pubShowInteractieveMessages     = true;
+        // Where set, CreateGrouperRequest also writes the compiled request to this file
+        public static string pubRequestBestand             = "";
 // BerekenGrouper2015 -------------------------------------------------------
         public static void ZetPeilDatumZorgActiviteiten(DateTime PeilDatumOHW)
         {
@@ -76,6 +78,8 @@ namespace TorvoFen
                 grouper_input.Instelling                = instelling;
                 grouper_input.AanspraakZVW              = true;
                 grouper_input.AfsluitReden              = AfsluitReden;
+                grouper_input.Vestiging                 = Program.Vestiging;
+                grouper_input.ZorgSubTrajectNummer      = Convert.ToInt32(dtZorgSubTrajecten.Rows[i]["ZorgSubTrajectNummer"]);
                 // ***********************************************
                 // Schrijf aanlevering naar MySQL database
                 // ***********************************************
@@ -84,9 +88,13 @@ namespace TorvoFen
                                                                                    Convert.ToInt32(dtZorgSubTrajecten.Rows[i]["ZorgtrajectNummer"]),
                                                                                    Convert.ToInt32(dtZorgSubTrajecten.Rows[i]["ZorgSubTrajectNummer"]),
                                                                                    Convert.ToDateTime(dtZorgSubTrajecten.Rows[i]["ZorgSubTrajectStartDatum"]));
-                string RequestURL                  = "https://grouper-test.example/?id=" + RequestNumber.ToString();
+                string RequestURL                  = Program.dtVestiging.Rows[0]["GrouperURL"].ToString() + "?id=" + RequestNumber.ToString() + "&vestiging=" + Program.Vestiging.ToString();
                 grouper_input.RequestNumber         = RequestNumber;
                 grouper_input.Compileer0700 ();
+                await grouper_input.SchrijfGrouperRequest(dtZorgSubTrajecten.Rows[i]["PatientNummer"].ToString(), RequestNumber, true,
+                                                                                   Convert.ToInt32(dtZorgSubTrajecten.Rows[i]["ZorgtrajectNummer"]),
+                                                                                   Convert.ToInt32(dtZorgSubTrajecten.Rows[i]["ZorgSubTrajectNummer"]),
+                                                                                   Convert.ToDateTime(dtZorgSubTrajecten.Rows[i]["ZorgSubTrajectStartDatum"]));
                
                 // * ********************************************************************
                 // *  HTML_GET_REQUEST :  instruct grouper to start analysing the request
@@ -183,8 +191,8 @@ namespace TorvoFen
         {
             string query                          = "Select * from BS" + VestigingString + "Behandelingen where " +
                                                         "ZorgTraject = " + ZorgTrajectNummer + " and " +
-                                                        "BehandelingDatum >= " + ScriptaMySql.MaakMySqlDatum(ZorgSubTrajectStartDatum) + " and " +
-                                                        "BehandelingDatum <= " + ScriptaMySql.MaakMySqlDatum(ScriptaUtil.Formulieren.MinDatum(Program.PeilDatumZorgActiviteiten,ZorgSubTrajectEindDatum));
+                                                        "BehandelingDatum >= " + ZendatixMySql.MaakMySqlDatum(ZorgSubTrajectStartDatum) + " and " +
+                                                        "BehandelingDatum <= " + ZendatixMySql.MaakMySqlDatum(BeterSysUtil.Formulieren.MinDatum(Program.PeilDatumZorgActiviteiten,ZorgSubTrajectEindDatum));
             if (IgnoreCryo)
             {
                 query                            += " and ZorgActiviteitCode != '039064' and ZorgActiviteitCode != '039011'";
@@ -201,7 +209,7 @@ namespace TorvoFen
         {
             if (pubShowInteractieveMessages)
             {
-                ScriptaMessageBoxNew.Show (Message, "", MessageBoxButtons.OK, MessageBoxIcon.None, true, "", "n/a");
+                ZendatixMessageBoxNew.Show (Message, "", MessageBoxButtons.OK, MessageBoxIcon.None, true, "", "n/a");
             }
             if (pubListMessages == null)
             {
@@ -309,7 +317,7 @@ namespace TorvoFen
             {
                 return 0;
             }
-            DataRow[] drBehandelingenBinnenSubTraject = dtBehandelingen.Select("BehandelingDatum <= " + ScriptaMySql.MaakMySqlDatum(EindDatumZorgSubTraject));
+            DataRow[] drBehandelingenBinnenSubTraject = dtBehandelingen.Select("BehandelingDatum <= " + ZendatixMySql.MaakMySqlDatum(EindDatumZorgSubTraject));
             if (drBehandelingenBinnenSubTraject.GetUpperBound(0) == -1)
                 {
                     return 0;
@@ -357,6 +365,10 @@ namespace TorvoFen
             if (!grouper_input.Compileer0700())
             {
                 return 0;
+            }
+            if (pubRequestBestand != "")
+            {
+                grouper_input.SchrijfNaar(pubRequestBestand);
             }
             grouper_input.Gebruiker             = Program.Gebruiker;
             RequestNumber                       = await grouper_input.SchrijfGrouperRequest(drZorgSubTraject["PatientNummer"].ToString(),
@@ -427,7 +439,7 @@ namespace TorvoFen
                                 else
                                 {
                                     await BeterSysUtil.Formulieren.RunSQLAsync("Update BS" + Program.VestigingString + "ZorgSubTrajecten set ZorgSubTrajectStartDatum = " +
-                                                                        ScriptaMySql.MaakMySqlDatum(EindDatum.AddDays(1)) +
+                                                                        ZendatixMySql.MaakMySqlDatum(EindDatum.AddDays(1)) +
                                                                         " where ZorgSubTrajectNummer = " + dtZorgSubTrajecten.Rows[j]["ZorgSubTrajectNummer"].ToString(),true);
                                 }
                                 EindDatum                = EindDatum + new TimeSpan(365, 0, 0, 0);
@@ -517,25 +529,25 @@ namespace TorvoFen
                     // -------------------------------------------------------
                     DataTable dtZorgSubTrajectExist = DataTabellen.dtAlgemeen("Select * from BS" + Program.VestigingString + "ZorgSubTrajecten " +
                                                                           "where ZorgTrajectNummer = " + dtZorgTrajecten.Rows[i]["ZorgtrajectNummer"] + " and Obsolete = false  " +
-                                                                          " and (ZorgSubTrajectStartDatum = " + ScriptaMySql.MaakMySqlDatum(ZorgSubTrajectStartDatum) +
-                                                                                " or ZorgSubTrajectStartDatum = " + ScriptaMySql.MaakMySqlDatum(ZorgSubTrajectStartDatum.AddDays(-1)) + ")",1);
-                    string[,] data                  = {{"ZorgSubTrajectNummer","-1"}, {"ZorgSubTrajectStartDatum", ScriptaMySql.MaakMySqlDatum(ZorgSubTrajectStartDatum, true)}, {"ZorgTrajectNummer", dtZorgTrajecten.Rows[i]["ZorgTrajectNummer"].ToString()},
-                                            {"ZorgSubTrajectEindDatumPrognose", ScriptaMySql.MaakMySqlDatum(ZorgSubTrajectEindDatum,true)}, {"ZorgSubTrajectEindDatum", ScriptaMySql.MaakMySqlDatum(ZorgSubTrajectEindDatum,true)}, 
+                                                                          " and (ZorgSubTrajectStartDatum = " + ZendatixMySql.MaakMySqlDatum(ZorgSubTrajectStartDatum) +
+                                                                                " or ZorgSubTrajectStartDatum = " + ZendatixMySql.MaakMySqlDatum(ZorgSubTrajectStartDatum.AddDays(-1)) + ")",1);
+                    string[,] data                  = {{"ZorgSubTrajectNummer","-1"}, {"ZorgSubTrajectStartDatum", ZendatixMySql.MaakMySqlDatum(ZorgSubTrajectStartDatum, true)}, {"ZorgTrajectNummer", dtZorgTrajecten.Rows[i]["ZorgTrajectNummer"].ToString()},
+                                            {"ZorgSubTrajectEindDatumPrognose", ZendatixMySql.MaakMySqlDatum(ZorgSubTrajectEindDatum,true)}, {"ZorgSubTrajectEindDatum", ZendatixMySql.MaakMySqlDatum(ZorgSubTrajectEindDatum,true)}, 
                                             {"ZorgSubTrajectAfsluitReden","'"+AfsluitReden+"'"}, {"ZorgSubTrajectZorgtype",ZorgType.ToString()}, 
                                             {"SpecialismeCode","'"+dtZorgTrajecten.Rows[i]["SpecialismeCode"].ToString()+"'"}, {"PatientNummer",dtZorgTrajecten.Rows[i]["PatientNummer"].ToString()},
                                             {"ZorgSubTrajectDiagnoseCode", "'"+ dtZorgTrajecten.Rows[i]["HoofdDiagnoseCode"].ToString() + "'" }};
 
                     if (dtZorgSubTrajectExist.Rows.Count == 0)
                     {
-                        data[0, 1]                  = DataTabellen.HaalSysteemTabelIntOpNaam("ZorgSubTrajectNummer").ToString();
-                        string sql                  = ScriptaMySql.CreateInsertSQL(data, "BS" + Program.VestigingString + "ZorgSubTrajecten");
+                        data[0, 1]                  = (await DataTabellen.HaalSysteemTabelIntOpNaam("ZorgSubTrajectNummer")).ToString();
+                        string sql                  = ZendatixMySql.CreateInsertSQL(data, "BS" + Program.VestigingString + "ZorgSubTrajecten");
                         if (ZorgSubTrajectStartDatum < DateTime.Today)
                         {
                             for (int k = 0; k < dtZorgActiviteiten.Rows.Count; k++)
                             {
                                 if (Convert.ToDateTime(dtZorgActiviteiten.Rows[k]["BehandelingDatum"]) > ZorgSubTrajectStartDatum)
                                 {
-                                    if (Program.ScriptaMedewerker)
+                                    if (Program.ZendatixMedewerker)
                                     {
                                         MessageBoxLocal ("Zoek uit waarom dit hier gebeurt en niet in clZorgSubTrajecten");
                                     }
@@ -549,7 +561,7 @@ namespace TorvoFen
                     else
                     {
                         data[0, 1]                  = dtZorgSubTrajectExist.Rows[0]["ZorgSubTrajectNummer"].ToString();
-                        await BeterSysUtil.Formulieren.RunSQLAsync(ScriptaMySql.CreateUpdateSQL(data, "BS" + Program.VestigingString + "ZorgSubTrajecten",
+                        await BeterSysUtil.Formulieren.RunSQLAsync(ZendatixMySql.CreateUpdateSQL(data, "BS" + Program.VestigingString + "ZorgSubTrajecten",
                                                                           "where ZorgSubTrajectNummer = " + dtZorgSubTrajectExist.Rows[0]["ZorgSubTrajectNummer"].ToString()),true);
                     }
 
@@ -574,7 +586,7 @@ namespace TorvoFen
                         }
                         else
                         {
-                            await BeterSysUtil.Formulieren.RunSQLAsync("Update BS" + Program.VestigingString + "ZorgSubTrajecten set ZorgSubTrajectStartDatum = " + ScriptaMySql.MaakMySqlDatum(ZorgSubTrajectEindDatum.AddDays(1)) +
+                            await BeterSysUtil.Formulieren.RunSQLAsync("Update BS" + Program.VestigingString + "ZorgSubTrajecten set ZorgSubTrajectStartDatum = " + ZendatixMySql.MaakMySqlDatum(ZorgSubTrajectEindDatum.AddDays(1)) +
                                                     " where ZorgSubTrajectNummer = " + dtZorgSubTrajecten.Rows[0]["ZorgSubTrajectNummer"].ToString(),true);
                         }
                     }
@@ -602,9 +614,9 @@ namespace TorvoFen
                                                            "BSccZorgactiviteiten as ZorgactiviteitenNZA on " + 
                                                            "Behandelingen.ZorgactiviteitCode = ZorgactiviteitenNZA.Zorgactiviteit_Code " + 
                                                            " where ZorgTraject = " + ZorgTrajectNummer.ToString() +
-                                                           " and BehandelingDatum >= " + ScriptaMySql.MaakMySqlDatum(ZorgSubTrajectStartDatum) +
+                                                           " and BehandelingDatum >= " + ZendatixMySql.MaakMySqlDatum(ZorgSubTrajectStartDatum) +
                                                            " and (if(isnull(ZorgactiviteitenNZA.EindDatum), '2099-12-31', ZorgactiviteitenNZA.EindDatum) > " +
-                                                            ScriptaMySql.MaakMySqlDatum(ZorgSubTrajectStartDatum) + ") " +
+                                                            ZendatixMySql.MaakMySqlDatum(ZorgSubTrajectStartDatum) + ") " +
                                                            " and NegeerZorgactiviteit = false " +
                                                            " order by Behandelingen.BehandelingDatum",1); 
             DataTable dtZorgSubTraject          = DataTabellen.dtAlgemeen("Select * from BS" + Program.VestigingString + "ZorgSubTrajecten where ZorgTrajectNummer = " +
@@ -635,7 +647,7 @@ namespace TorvoFen
                                                           out string AfsluitReden, out DateTime AfsluitDatum)
         {
             // Haal eerst de actuele ZorgactiviteitenNZA tabel op voor dit moment
-            string sql                          = "Select * from BSccZorgactiviteiten where if (isnull(EindDatum), '2099-12-31', EindDatum) > " + ScriptaMySql.MaakMySqlDatum(DateTime.Today) + ";";
+            string sql                          = "Select * from BSccZorgactiviteiten where if (isnull(EindDatum), '2099-12-31', EindDatum) > " + ZendatixMySql.MaakMySqlDatum(DateTime.Today) + ";";
             if (dtZorgActiviteiten              == null)
             {
                 dtZorgActiviteiten              = DataTabellen.dtAlgemeen(sql,1);

@@ -1,6 +1,6 @@
 using System.Xml;
 using System.Windows.Forms;
-using ScriptaUtil;
+using ZendatixUtil;
 
 namespace TorvoFen
 {
@@ -102,7 +102,7 @@ namespace TorvoFen
                     {
                         // Unknown codes show a message to the user and the DIS hash is set to
                         // empty.
-                        ScriptaMessageBoxNew.Show("Onbekende Hash code: " + m_Method, "", MessageBoxButtons.OK, MessageBoxIcon.None, true, "", "n/a");
+                        ZendatixMessageBoxNew.Show("Onbekende Hash code: " + m_Method, "", MessageBoxButtons.OK, MessageBoxIcon.None, true, "", "n/a");
                         m_HashDIS = "";
                     }
                 }

@@ -19,6 +19,7 @@ namespace TorvoFen
         static public string ConnectString { get; set; }
 
         static public bool ZendatixMedewerker = false;
+        static public bool ToonDebugMededelingen = false;
         static public int ZendatixBreedte = 0;
         static public DateTime PeilDatumZorgActiviteiten = new DateTime(2099, 1, 1);
         /// <summary>

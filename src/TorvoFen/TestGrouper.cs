@@ -69,7 +69,7 @@ namespace TorvoFen
                     {
                         GrouperAntwoord ga = new GrouperAntwoord()
                         {
-                            Vestiging = BeterSysUtil.Program.Vestiging
+                            Vestiging = Program.Vestiging
                         };
                         // Grouper errors are collected into Foutmeldingen instead of shown one by
                         // one. The row is still processed.
@@ -92,7 +92,7 @@ namespace TorvoFen
                             string DotSub = ZendatixMySql.MaakMySqlDatum(Convert.ToDateTime(dtZorgSubTrajecten.Rows[i]["ZorgSubTrajectStartDatum"]));
                             // kijken in welke ZKV standaard contract van hierboven zit. Deze ZKVgroep is dan voor de bepaling van de prijs de juiste groep
                             // anders moet de standaard contractgroep gebruikt worden
-                            DataTable _dtZKVC = BeterSysUtil.DataTabellen.dtAlgemeen("Select * from " + "BS" + Program.VestigingString + "ZKVContract where ZKVNummer = " + ZKV.ToString() + " and DatumVanaf <=" + DotSub + " and DatumEinde >= " + DotSub, BeterSysUtil.Program.MySQLServer);
+                            DataTable _dtZKVC = BeterSysUtil.DataTabellen.dtAlgemeen("Select * from " + "BS" + Program.VestigingString + "ZKVContract where ZKVNummer = " + ZKV.ToString() + " and DatumVanaf <=" + DotSub + " and DatumEinde >= " + DotSub, Program.MySQLServer);
                             int ZKVGroepUitTeVoerenSelectStatement = ContractGroupDefault;
                             DefaultPrijs = false;
                             if (_dtZKVC.Rows.Count > 0)
@@ -110,7 +110,7 @@ namespace TorvoFen
                             " DeclaratieCode = '" + SqlTekst(DeclaratieCode) + "';";
                             string GroepDeel = "ZKVContractGroepNummer = " + ZKVGroepUitTeVoerenSelectStatement.ToString() + " and";
                             string DefaultGroepDeel = "ZKVContractGroepNummer = " + ContractGroupDefault.ToString() + " and";
-                            DataTable _dtZKVCGPA = BeterSysUtil.DataTabellen.dtAlgemeen(sqlZKVC, BeterSysUtil.Program.MySQLServer);
+                            DataTable _dtZKVCGPA = BeterSysUtil.DataTabellen.dtAlgemeen(sqlZKVC, Program.MySQLServer);
                             if (_dtZKVCGPA.Rows.Count == 0)
                             {
                                 // The fallback works by text replacement, so GroepDeel must match
@@ -119,7 +119,7 @@ namespace TorvoFen
                                 // is queried again. When the group already is
                                 // ContractGroupDefault, the retry repeats the same query.
                                 sqlZKVC = sqlZKVC.Replace(GroepDeel, DefaultGroepDeel);
-                                _dtZKVCGPA = BeterSysUtil.DataTabellen.dtAlgemeen(sqlZKVC, BeterSysUtil.Program.MySQLServer);
+                                _dtZKVCGPA = BeterSysUtil.DataTabellen.dtAlgemeen(sqlZKVC, Program.MySQLServer);
                                 DefaultPrijs = true;
                             }
                             if (_dtZKVCGPA.Rows.Count == 0)
@@ -138,7 +138,7 @@ namespace TorvoFen
                                 {                                       // dan nogmaals ophalen met de standaard contractgroep
                                     DefaultPrijs = true;
                                     sqlZKVC = sqlZKVC.Replace(GroepDeel, DefaultGroepDeel);
-                                    _dtZKVCGPA = BeterSysUtil.DataTabellen.dtAlgemeen(sqlZKVC, BeterSysUtil.Program.MySQLServer);
+                                    _dtZKVCGPA = BeterSysUtil.DataTabellen.dtAlgemeen(sqlZKVC, Program.MySQLServer);
                                     Honorarium = Convert.ToInt32(_dtZKVCGPA.Rows[0]["BedragHonorarium"]);
                                     Kosten = Convert.ToInt32(_dtZKVCGPA.Rows[0]["BedragKosten"]);
                                 }
@@ -172,7 +172,7 @@ namespace TorvoFen
                 DataRow[] selectOHW = dtOHWRegels.Select("ZorgSubTrajectNummer = " + drZorgSubTraject["ZorgSubTrajectNummer"]?.ToString());
                 if (selectOHW.GetUpperBound(0) > -1)
                 {
-                    await BeterSysUtil.Formulieren.RunSQLAsync("Update BS" + BeterSysUtil.Program.VestigingString + "ZorgSubTrajectenOHW set " +
+                    await BeterSysUtil.Formulieren.RunSQLAsync("Update BS" + Program.VestigingString + "ZorgSubTrajectenOHW set " +
                         " OHWBerekenDatum = " + ZendatixUtil.ZendatixMySql.MaakMySqlDatumTijd(DateTime.Now, true) + ", " +
                        " OHWDeclaratieCodeGrouper =  '" + SqlTekst(DeclaratieCode) + "', " +
                        " OHWZorgproductGrouper = '" + SqlTekst(ZorgProductCode) + "', " +
@@ -240,7 +240,7 @@ namespace TorvoFen
         {
             // The base address is taken from the first row of dtVestiging; the request number and
             // branch are passed as query parameters.
-            string url = BeterSysUtil.Program.dtVestiging.Rows[0]["GrouperURL"].ToString() + "?id=" + RequestNumber.ToString() + "&vestiging=" + BeterSysUtil.Program.Vestiging.ToString();
+            string url = Program.dtVestiging.Rows[0]["GrouperURL"].ToString() + "?id=" + RequestNumber.ToString() + "&vestiging=" + Program.Vestiging.ToString();
             var webResponse = new WebClient();
             return webResponse.DownloadString(url);
         }
@@ -256,15 +256,15 @@ namespace TorvoFen
             string ZorgTrajectNr = drZorgSubTraject["ZorgTrajectNummer"].ToString();
             DataTable _dtB = BeterSysUtil.DataTabellen.dtAlgemeen("Select * from " + "BS" + Program.VestigingString + "Behandelingen as Behandelingen inner join " +
             "BS" + Program.VestigingString + "ZorgActiviteiten as ZorgActiviteiten on Behandelingen.ZorgActiviteitNummer = ZorgActiviteiten.ZorgActiviteitNummer where " +
-            " BehandelingDatum >= " + ZendatixMySql.MaakMySqlDatum(StartDatum) + " and BehandelingDatum <= " + ZendatixMySql.MaakMySqlDatum(ZendatixUtil.Formulieren.MinDatum(PeilDatum, EindDatum)) +
+            " BehandelingDatum >= " + ZendatixMySql.MaakMySqlDatum(StartDatum) + " and BehandelingDatum <= " + ZendatixMySql.MaakMySqlDatum(BeterSysUtil.Formulieren.MinDatum(PeilDatum, EindDatum)) +
             " and ZorgTraject = " + ZorgTrajectNr + " and not isnull(ZorgActiviteiten.ZorgActiviteitNummerNZA)",
-                BeterSysUtil.Program.MySQLServer);
+                Program.MySQLServer);
             int ixGrouperRequest = 0;
             // The comment below gives 50 as the claim declaration type.
             if (_dtB.Rows.Count > 0)                // er zijn behandelingen die getoetst moeten worden
             {                                       //  claimdeclaratietype = 50 = nee
-                ixGrouperRequest = await TorvoFen.GrouperBeterSys.CreateGrouperRequest(BeterSysUtil.Program.Vestiging,
-                           BeterSysUtil.Program.ConnectString, true, drZorgSubTraject, _dtB, 50, 'v', 310, BeterSysUtil.Program.dtVestiging, true);
+                ixGrouperRequest = await TorvoFen.GrouperBeterSys.CreateGrouperRequest(Program.Vestiging,
+                           Program.ConnectString, true, drZorgSubTraject, _dtB, 50, 'v', 310, Program.dtVestiging, true);
             }
             return ixGrouperRequest;
         }

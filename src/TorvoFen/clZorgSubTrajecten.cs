@@ -82,12 +82,12 @@ namespace TorvoFen
                         // One failing trajectory is recorded and the batch continues with the
                         // next.
                         Foutmelding(Ex.Message, Convert.ToInt32(dtZorgTrajecten.Rows[ZorgTraject]["ZorgTrajectNummer"]), 0, Convert.ToInt32(dtZorgTrajecten.Rows[ZorgTraject]["PatientNummer"]));
-                        if (ZendatixUtil.Program.ZendatixMedewerker || ZendatixUtil.Program.ToonDebugMededelingen) {
+                        if (Program.ZendatixMedewerker || Program.ToonDebugMededelingen) {
                             ZendatixMessageBoxNew.Show("(ZendatixMededeling) Foutmelding: " + Ex.Message, "");
                         }
                     }
                 }
-                if (dtFoutmeldingen.Rows.Count < 0 || ZendatixUtil.Program.ZendatixMedewerker) {
+                if (dtFoutmeldingen.Rows.Count < 0 || Program.ZendatixMedewerker) {
                     ZendatixMessageBoxNew.Show(dtFoutmeldingen.Rows.Count.ToString() + " Foutmeldingen", "");
                     string Tijd = DateTime.Today.ToString("yyyyMMdd");
                     string Filename = @"c:\myfiles\betersys\" + Program.VestigingString + @"\" + Tijd + "FoutmeldingenZorgSubTrajecten";
@@ -190,7 +190,7 @@ namespace TorvoFen
                     ", " + (await RunNummer()).ToString() +
                     ")";
             }
-            if (ZendatixUtil.Program.ZendatixMedewerker) {
+            if (Program.ZendatixMedewerker) {
                 // Only the first 300 characters are shown as a preview; the full SQL goes to the
                 // clipboard.
                 string TekstIntoClipKort = TekstIntoClip.Substring(0, Math.Min(300, TekstIntoClip.Length));
@@ -495,7 +495,7 @@ namespace TorvoFen
         private static DateTime BerekenEindDatum(int ZorgTrajectNummer, DataTable dtZorgactiviteitenTraject,
                 DateTime ZorgSubTrajectStartDatum, DateTime EindDatumBerekend, int ZorgType, out int AfsluitReden,
                 out bool ZorgActiviteitenNaAfsluitDatum, out bool ZorgSubTrajectBevatZorgActiviteiten) {
-            if (ZendatixUtil.Program.ToonDebugMededelingen) {
+            if (Program.ToonDebugMededelingen) {
                 ZendatixMessageBoxNew.Show("Start BeterSys.clZorgSubTrajecten.BerekenEindDatum, aantal rijen dtZorgactiviteiten: " + dtZorgactiviteitenTraject.Rows.Count.ToString());
             }
             ZorgActiviteitenNaAfsluitDatum = false;
@@ -506,7 +506,7 @@ namespace TorvoFen
             ZorgSubTrajectBevatZorgActiviteiten = false;
             try {
                 for (int ZorgActiviteiten = 0; ZorgActiviteiten < dtZorgactiviteitenTraject.Rows.Count; ZorgActiviteiten++) {
-                    if (ZendatixUtil.Program.ToonDebugMededelingen) {
+                    if (Program.ToonDebugMededelingen) {
                         ZendatixMessageBoxNew.Show("In de loop, teller op " + ZorgActiviteiten.ToString());
                     }
                     //Zorgactiviteiten mogen niet op dezelfde datum eindigen en volgende activiteit dan starten
@@ -543,7 +543,7 @@ namespace TorvoFen
                     // The dates are built as zero-padded yyyy-MM-dd so they compare correctly as
                     // text against the activity validity dates.
                     string SelectString = "IngangsDatum <= '" + BehandelingsDatum.Year.ToString() + "-" + BehandelingsDatum.Month.ToString().PadLeft(2, '0') + "-" + BehandelingsDatum.Day.ToString().PadLeft(2, '0') + "' and EindDatumZorgActiviteit >= '" + BehandelingsDatum.Year.ToString() + "-" + BehandelingsDatum.Month.ToString().PadLeft(2, '0') + "-" + BehandelingsDatum.Day.ToString().PadLeft(2, '0') + "' and Zorgactiviteit_Code = '" + dtZorgactiviteitenTraject.Rows[ZorgActiviteiten]["ZorgActiviteitCode"] + "'";
-                    if (ZendatixUtil.Program.ToonDebugMededelingen) {
+                    if (Program.ToonDebugMededelingen) {
                         ZendatixMessageBoxNew.Show("SelectString: " + SelectString);
                     }
                     DataRow[] drZangZorgActiviteit = dtZorgActiviteitenNZA.Select(SelectString);
