@@ -6,13 +6,14 @@ namespace ZendatixUtil
     {
         /// <summary>
         /// True when the folder exists or could be made; otherwise Melding is shown and false is
-        /// returned.
+        /// returned. Backslashes become the system's separator, as the file calls read them under
+        /// Mono with MONO_IOMAP.
         /// </summary>
         public static bool BestaatMyFiles(string Map, string Melding)
         {
             try
             {
-                Directory.CreateDirectory(Map);
+                Directory.CreateDirectory(Map.Replace('\\', Path.DirectorySeparatorChar));
                 return true;
             }
             catch
