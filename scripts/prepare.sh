@@ -1,6 +1,7 @@
 #!/usr/bin/env bash
 # Installs what is missing (Debian's mono-complete, mariadb-server, xvfb), starts MariaDB, and gives
-# database $1 to the user torvofen, with src/Schema.sql loaded once.
+# database $1 to the user torvofen, with src/Schema.sql loaded once. With "new" as $2 the database
+# is made anew.
 set -euo pipefail
 cd "$(dirname "$0")/.."
 DB=$1
@@ -9,6 +10,9 @@ if ! command -v mono >/dev/null || ! command -v mysqld >/dev/null || ! command -
   DEBIAN_FRONTEND=noninteractive apt-get install -y -qq mono-complete mariadb-server xvfb curl >/dev/null
 fi
 mysqladmin ping >/dev/null 2>&1 || service mariadb start >/dev/null
+if [ "${2:-}" = new ]; then
+  mysql -uroot -e "drop database if exists $DB"
+fi
 mysql -uroot <<SQL
 create database if not exists $DB;
 create user if not exists torvofen@'localhost' identified by 'torvofen';

@@ -7,8 +7,7 @@ PORT=${TORVOFEN_TEST_GROUPER_PORT:-8090}
 export TORVOFEN_TEST_CONNECT="Server=127.0.0.1;Database=torvofen_test;User ID=torvofen;Password=torvofen"
 export MONO_IOMAP=all
 
-mysql -uroot -e "drop database if exists torvofen_test" 2>/dev/null || true
-bash scripts/prepare.sh torvofen_test
+bash scripts/prepare.sh torvofen_test new
 mysql -uroot torvofen_test -e "update BSccVestigingen set GrouperURL = 'http://127.0.0.1:$PORT/'"
 
 dotnet build -v q -nologo stubs/GrouperService/GrouperService.csproj

@@ -119,6 +119,7 @@ namespace TorvoFen
             // dtpPeilDatum
             // 
             this.dtpPeilDatum.Location = new System.Drawing.Point(160, 124);
+            this.dtpPeilDatum.Format = System.Windows.Forms.DateTimePickerFormat.Short;
             this.dtpPeilDatum.Name = "dtpPeilDatum";
             this.dtpPeilDatum.Size = new System.Drawing.Size(140, 20);
             this.dtpPeilDatum.TabIndex = 4;
