@@ -3,8 +3,8 @@ using System.Xml.Serialization;
 
 namespace Grouper0700
 {
-    // The HL7 v3 data types that FICR_MT900101NL01AanspraakZVW holds, with the attributes that
-    // its fields carry.
+    // The HL7 v3 data types of FICR_MT900101NL01AanspraakZVW's properties. Nothing reads their
+    // members, so none are generated here.
 
     [Serializable()]
     [System.CodeDom.Compiler.GeneratedCode("wsdl", "2.0.50727.1432")]
@@ -13,21 +13,6 @@ namespace Grouper0700
     [XmlType(Namespace = "urn:hl7-org:v3")]
     public class CS
     {
-
-        private string codeField;
-
-        [XmlAttribute()]
-        public string code
-        {
-            get
-            {
-                return this.codeField;
-            }
-            set
-            {
-                this.codeField = value;
-            }
-        }
     }
 
     [Serializable()]
@@ -37,36 +22,6 @@ namespace Grouper0700
     [XmlType(Namespace = "urn:hl7-org:v3")]
     public class CV
     {
-
-        private string codeField;
-
-        private string codeSystemField;
-
-        [XmlAttribute()]
-        public string code
-        {
-            get
-            {
-                return this.codeField;
-            }
-            set
-            {
-                this.codeField = value;
-            }
-        }
-
-        [XmlAttribute()]
-        public string codeSystem
-        {
-            get
-            {
-                return this.codeSystemField;
-            }
-            set
-            {
-                this.codeSystemField = value;
-            }
-        }
     }
 
     [Serializable()]
@@ -76,36 +31,6 @@ namespace Grouper0700
     [XmlType(Namespace = "urn:hl7-org:v3")]
     public class BL
     {
-
-        private bool valueField;
-
-        private bool valueFieldSpecified;
-
-        [XmlAttribute()]
-        public bool value
-        {
-            get
-            {
-                return this.valueField;
-            }
-            set
-            {
-                this.valueField = value;
-            }
-        }
-
-        [XmlIgnore()]
-        public bool valueSpecified
-        {
-            get
-            {
-                return this.valueFieldSpecified;
-            }
-            set
-            {
-                this.valueFieldSpecified = value;
-            }
-        }
     }
 
     [Serializable()]
@@ -115,36 +40,6 @@ namespace Grouper0700
     [XmlType(AnonymousType = true, Namespace = "urn:hl7-org:v3")]
     public class allInfrastructureRoottypeId
     {
-
-        private string rootField;
-
-        private string extensionField;
-
-        [XmlAttribute()]
-        public string root
-        {
-            get
-            {
-                return this.rootField;
-            }
-            set
-            {
-                this.rootField = value;
-            }
-        }
-
-        [XmlAttribute()]
-        public string extension
-        {
-            get
-            {
-                return this.extensionField;
-            }
-            set
-            {
-                this.extensionField = value;
-            }
-        }
     }
 
     [Serializable()]
@@ -154,36 +49,6 @@ namespace Grouper0700
     [XmlType(AnonymousType = true, Namespace = "urn:hl7-org:v3")]
     public class allInfrastructureRoottemplateId
     {
-
-        private string rootField;
-
-        private string extensionField;
-
-        [XmlAttribute()]
-        public string root
-        {
-            get
-            {
-                return this.rootField;
-            }
-            set
-            {
-                this.rootField = value;
-            }
-        }
-
-        [XmlAttribute()]
-        public string extension
-        {
-            get
-            {
-                return this.extensionField;
-            }
-            set
-            {
-                this.extensionField = value;
-            }
-        }
     }
 
     /// <summary>

@@ -48,7 +48,7 @@ namespace TorvoFen
         /// grouper jobs read. Patient.PatientNummer comes back as PatientNummer1, and EindDatum is
         /// the end date or else the expected end date.
         /// </summary>
-        public static DataTable ZorgSubTrajectenMetGegevens(string Voorwaarde, MySqlParameter Parameter)
+        private static DataTable ZorgSubTrajectenMetGegevens(string Voorwaarde, MySqlParameter Parameter)
         {
             return DataTabellen.dtAlgemeen("Select ZorgSubTrajecten.*, Zorgtrajecten.HoofdDiagnoseCode, Zorgtrajecten.ArtsNummer, Patient.PatientNummer, " +
                 "Patient.PatientGeslacht, year(Patient.PatientGeboorteDatum) as GeboorteJaar, ZKV.ZKVRoepnaam, " +

@@ -4,7 +4,6 @@ namespace ZendatixUtil
 {
     public class InputBoxResult
     {
-        public DialogResult Resultaat;
         public string Text;
     }
 
@@ -18,7 +17,7 @@ namespace ZendatixUtil
         {
             if (ZendatixMessageBoxNew.pubOnbewaakt)
             {
-                return new InputBoxResult() { Resultaat = DialogResult.OK, Text = Standaard };
+                return new InputBoxResult() { Text = Standaard };
             }
             using (Form Scherm = new Form())
             {
@@ -30,8 +29,7 @@ namespace ZendatixUtil
                 Scherm.Height = MeerdereRegels ? 250 : 130;
                 Scherm.Controls.AddRange(new Control[] { Invoer, Tekst, Ok });
                 Scherm.AcceptButton = Ok;
-                DialogResult Resultaat = Scherm.ShowDialog();
-                return new InputBoxResult() { Resultaat = Resultaat, Text = Resultaat == DialogResult.OK ? Invoer.Text : Standaard };
+                return new InputBoxResult() { Text = Scherm.ShowDialog() == DialogResult.OK ? Invoer.Text : Standaard };
             }
         }
     }

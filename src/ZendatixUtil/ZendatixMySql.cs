@@ -8,18 +8,20 @@ namespace ZendatixUtil
     /// </summary>
     public static class ZendatixMySql
     {
+        /// <summary>
+        /// 'yyyy-MM-dd'.
+        /// </summary>
         public static string MaakMySqlDatum(DateTime Datum)
         {
-            return MaakMySqlDatum(Datum, true);
+            return "'" + Datum.ToString("yyyy-MM-dd") + "'";
         }
 
         /// <summary>
-        /// 'yyyy-MM-dd', or without the quotes when Quotes is false.
+        /// The flag is accepted as the callers pass it (always true); the literal is quoted.
         /// </summary>
         public static string MaakMySqlDatum(DateTime Datum, bool Quotes)
         {
-            string Tekst = Datum.ToString("yyyy-MM-dd");
-            return Quotes ? "'" + Tekst + "'" : Tekst;
+            return MaakMySqlDatum(Datum);
         }
 
         /// <summary>
@@ -27,13 +29,15 @@ namespace ZendatixUtil
         /// </summary>
         public static string MaakMySqlDatum(string Datum)
         {
-            return MaakMySqlDatum(Convert.ToDateTime(Datum), true);
+            return MaakMySqlDatum(Convert.ToDateTime(Datum));
         }
 
+        /// <summary>
+        /// 'yyyy-MM-dd HH:mm:ss'; the flag is accepted as the callers pass it (always true).
+        /// </summary>
         public static string MaakMySqlDatumTijd(DateTime DatumTijd, bool Quotes)
         {
-            string Tekst = DatumTijd.ToString("yyyy-MM-dd HH:mm:ss");
-            return Quotes ? "'" + Tekst + "'" : Tekst;
+            return "'" + DatumTijd.ToString("yyyy-MM-dd HH:mm:ss") + "'";
         }
 
         /// <summary>

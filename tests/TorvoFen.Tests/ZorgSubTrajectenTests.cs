@@ -1,9 +1,6 @@
 using System;
 using System.Data;
-using System.IO;
-using TorvoFen;
 using Xunit;
-using ZendatixUtil;
 
 namespace TorvoFen.Tests
 {
