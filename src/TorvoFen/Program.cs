@@ -14,7 +14,7 @@ namespace TorvoFen
         /// The getter pads the branch number to at least two digits: 7 gives "07", while 123 stays
         /// "123".
         /// </summary>
-        static public string VestigingString { get { return Vestiging.ToString().PadLeft(2, '0'); } set { VestigingString = value; } }
+        static public string VestigingString { get { return Vestiging.ToString().PadLeft(2, '0'); } set { Vestiging = Convert.ToInt32(value); } }
 
         static public string ConnectString { get; set; }
 

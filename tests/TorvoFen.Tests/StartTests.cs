@@ -18,6 +18,8 @@ namespace TorvoFen.Tests
 
                 Assert.Equal("torvofen-test", Program.Gebruiker);
                 Assert.Equal(2, Program.Vestiging);
+                Program.VestigingString = "02";
+                Assert.Equal(2, Program.Vestiging);
                 Assert.Equal("http://127.0.0.1:8090/", Program.dtVestiging.Rows[0]["GrouperURL"]);
 
                 ((TextBox)typeof(Form1).GetField("txtZorgSubTraject", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Scherm)).Text = "a";
