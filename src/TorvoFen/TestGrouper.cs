@@ -131,16 +131,20 @@ namespace TorvoFen
                                 Honorarium = Convert.ToInt32(_dtZKVCGPA.Rows[0]["BedragHonorarium"]);
                                 Kosten = Convert.ToInt32(_dtZKVCGPA.Rows[0]["BedragKosten"]);
                                 // A price row with zero costs for a specific contract group is
-                                // treated as missing, and the default group's row is used instead.
+                                // treated as missing, and the default group's row is used instead,
+                                // where the default group has one; else the specific row stays.
                                 // DefaultPrijs set beforehand stops this from repeating when the
                                 // first lookup already fell back.
                                 if ((Kosten == 0) && !DefaultPrijs)       // als specifieke ZKVgroeep geen prijs per verrichting heeft ingevoerd
                                 {                                       // dan nogmaals ophalen met de standaard contractgroep
-                                    DefaultPrijs = true;
                                     sqlZKVC = sqlZKVC.Replace(GroepDeel, DefaultGroepDeel);
                                     _dtZKVCGPA = BeterSysUtil.DataTabellen.dtAlgemeen(sqlZKVC, Program.MySQLServer);
-                                    Honorarium = Convert.ToInt32(_dtZKVCGPA.Rows[0]["BedragHonorarium"]);
-                                    Kosten = Convert.ToInt32(_dtZKVCGPA.Rows[0]["BedragKosten"]);
+                                    if (_dtZKVCGPA.Rows.Count > 0)
+                                    {
+                                        DefaultPrijs = true;
+                                        Honorarium = Convert.ToInt32(_dtZKVCGPA.Rows[0]["BedragHonorarium"]);
+                                        Kosten = Convert.ToInt32(_dtZKVCGPA.Rows[0]["BedragKosten"]);
+                                    }
                                 }
                             }
                         }
@@ -209,6 +213,11 @@ namespace TorvoFen
                  ");", true);
                 }
             }
+            // The notes of this run go into the report with the grouper errors
+            if (VerslagBerekening.Trim() != "")
+            {
+                Foutmeldingen.Add(VerslagBerekening.Trim());
+            }
             if (Foutmeldingen.Count == 0)
             {
                 ZendatixMessageBoxNew.Show("Berekenen onderhanden werk DOT gereed, er zijn geen foutmeldingen", "", MessageBoxButtons.OK, MessageBoxIcon.None, true, "", "n/a");
@@ -241,8 +250,10 @@ namespace TorvoFen
             // The base address is taken from the first row of dtVestiging; the request number and
             // branch are passed as query parameters.
             string url = Program.dtVestiging.Rows[0]["GrouperURL"].ToString() + "?id=" + RequestNumber.ToString() + "&vestiging=" + Program.Vestiging.ToString();
-            var webResponse = new WebClient();
-            return webResponse.DownloadString(url);
+            using (var webResponse = new WebClient())
+            {
+                return webResponse.DownloadString(url);
+            }
         }
 
         /// <summary>

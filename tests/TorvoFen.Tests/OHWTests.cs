@@ -72,6 +72,24 @@ namespace TorvoFen.Tests
             Assert.Equal(100, Regel["OHWKosten"]);
             Assert.Equal(true, Regel["ZorgSubTrajectOHWDefaultPrijs"]);
             Assert.Equal("Zonder contract", Regel["OHWZorgSubTrajectZKVNaam"]);
+            Assert.Contains("Van deze ZKV is echter geen contract ingevoerd", Meldingen());
+        }
+
+        [Fact]
+        public void ZonderKostenInDeContractgroep_EnZonderStandaardprijs_BlijftDePrijsVanDeContractgroep()
+        {
+            (int ZKV, int Groep) = Verzekeraar();
+            Prijs(Groep, Declaratie, 2000, 0);
+            int ZST = ZorgSubTraject(Patient(ZKV));
+            int ZonderPrijzen = Nummer();
+            Voeg("BS02ZKVContractGroepen", new { ZKVContractGroepNummer = ZonderPrijzen });
+
+            Form1.BerekenenOHW(PeilDatum, ZonderPrijzen).Wait();
+
+            DataRow Regel = OHW(ZST);
+            Assert.Equal(2000, Regel["OHWHonorarium"]);
+            Assert.Equal(0, Regel["OHWKosten"]);
+            Assert.Equal(false, Regel["ZorgSubTrajectOHWDefaultPrijs"]);
         }
 
         [Fact]
