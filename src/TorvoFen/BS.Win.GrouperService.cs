@@ -467,7 +467,7 @@ namespace TorvoFen
             l_AanspraakCode.SetAttribute("code", "AANSPRAAK");
 
             XmlElement l_AanspraakWaarde = m_Document.CreateElement("value", m_Namespace);
-            XmlAttribute l_ValueType = m_Document.CreateAttribute("xsi", "type", m_Namespace);
+            XmlAttribute l_ValueType = m_Document.CreateAttribute("xsi", "type", "http://www.w3.org/2001/XMLSchema-instance");
             l_ValueType.InnerText = "BL";
             l_AanspraakWaarde.Attributes.Append(l_ValueType);
             // bool.ToString gives "True" or "False", so it is lowercased to the XML boolean form
@@ -501,7 +501,7 @@ namespace TorvoFen
                 l_ZACParameter.AppendChild(l_ZACCode);
 
                 XmlElement l_ZACWaarde = m_Document.CreateElement("value", m_Namespace);
-                XmlAttribute l_ZACValueType = m_Document.CreateAttribute("xsi", "type", m_Namespace);
+                XmlAttribute l_ZACValueType = m_Document.CreateAttribute("xsi", "type", "http://www.w3.org/2001/XMLSchema-instance");
                 l_ZACValueType.InnerText = "BL";
                 l_ZACWaarde.Attributes.Append(l_ZACValueType);
                 l_ZACWaarde.SetAttribute("value", "false");

@@ -31,7 +31,7 @@ namespace TorvoFen
             return Waarde.ToString().Replace("\\", "\\\\").Replace("'", "''");
         }
 
-        public static async void TestVerwerkGrouperResponse(int RequestNummer)
+        public static async Task TestVerwerkGrouperResponse(int RequestNummer)
         {
             await VerwerkGrouperResponse(RequestNummer);
 
@@ -121,7 +121,10 @@ namespace TorvoFen
             string url = dtVestiging.Rows[0]["GrouperURL"].ToString() +
                 "index.php?id=" + IDMyRequest.ToString() + "&vestiging=" + Program.Vestiging.ToString();
 
-            new WebClient().DownloadString(url);
+            using (WebClient webClient = new WebClient())
+            {
+                webClient.DownloadString(url);
+            }
 
             return await VerwerkGrouperResponse(IDMyRequest);
         }
@@ -140,6 +143,11 @@ namespace TorvoFen
             }
             DataRow[] drSubTraject = DataTabellen.dtAlgemeen("Select * from BS" + Program.VestigingString +
                 "ZorgSubTrajecten where ZorgSubTrajectNummer = " + AntwoordGrouper.m_ZorgSubTrajectNummer.ToString()).Select("ZorgSubTrajectNummer = " + AntwoordGrouper.m_ZorgSubTrajectNummer.ToString());
+            if (drSubTraject.GetUpperBound(0) == -1)
+            {
+                pubListMessages.Add("Requestnummer " + RequestNumber.ToString() + ", zorgsubtraject " + AntwoordGrouper.m_ZorgSubTrajectNummer.ToString() + " niet gevonden");
+                return false;
+            }
             string RegelOmschrijving = "Patient: " + drSubTraject[0]["PatientNummer"].ToString() + "\r\n";
             if (AntwoordGrouper.Errors.Count > 0)
             {
