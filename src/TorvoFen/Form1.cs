@@ -229,11 +229,11 @@ namespace TorvoFen
             }
         }
 
-        private void btnControleerStartDatum_Click(object sender, EventArgs e)
+        private async void btnControleerStartDatum_Click(object sender, EventArgs e)
         {
             if (LeesGetal(txtZorgTraject, lblZorgTraject, 0, out int ZorgTraject))
             {
-                GrouperBeterSys.ControleerSubTrajectStartDatum(Program.Vestiging, ZorgTraject);
+                await GrouperBeterSys.ControleerSubTrajectStartDatum(Program.Vestiging, ZorgTraject);
                 ToonMeldingen();
             }
         }

@@ -44,7 +44,7 @@ namespace TorvoFen
                                                                                    "from BS02Behandelingen where ZorgTraject = " + dtZorgSubTrajecten.Rows[i]["ZorgTrajectNummer"] + 
                                                                                    " order by BehandelingDatum;",1);
                 string AfsluitReden                     = "06";
-                DateTime PeilDatum                      = new DateTime(2012,03,31);  // peildatum actuele MutaDatum
+                DateTime PeilDatum                      = DateTime.Today;  // peildatum actuele MutaDatum
                 grouper_input                           = new GrouperSamenvatting0700();
                 patient                                 = new GrouperPatient();
                 patient.Leeftijd                        = 50;
@@ -53,7 +53,7 @@ namespace TorvoFen
                 diagnose.SpecialismeCode                = 310;
                 diagnose.DiagnoseCode                   = Convert.ToInt32(dtZorgSubTrajecten.Rows[i]["ZorgSubTrajectDiagnoseCode"]);
                 traject                                 = new GrouperZorgTraject();
-                traject.SetTijdsDuur(Convert.ToDateTime(dtZorgActiviteitenDTC.Rows[0]["BehandelingDatum"]), PeilDatum);
+                traject.SetTijdsDuur(Convert.ToDateTime(dtZorgActiviteitenDTC.Rows.Count > 0 ? dtZorgActiviteitenDTC.Rows[0]["BehandelingDatum"] : dtZorgSubTrajecten.Rows[i]["ZorgSubTrajectStartDatum"]), PeilDatum);
                 traject.HoofdTraject                    = true;
                 traject.Identifier                      = dtZorgSubTrajecten.Rows[i]["ZorgSubTrajectNummer"].ToString().PadLeft(10, '0');
                 traject.ZorgTraject                     = dtZorgSubTrajecten.Rows[i]["ZorgTrajectNummer"].ToString().PadLeft(10, '0');
@@ -100,8 +100,10 @@ namespace TorvoFen
                 // *  HTML_GET_REQUEST :  instruct grouper to start analysing the request
                 // *********************************************************************
                 ServicePointManager.ServerCertificateValidationCallback = delegate (object s, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors) { return sslPolicyErrors == SslPolicyErrors.None; };                   
-                WebClient webClient                 = new WebClient();                            
-                webClient.DownloadString(RequestURL);    
+                using (WebClient webClient          = new WebClient())
+                {
+                    webClient.DownloadString(RequestURL);
+                }
                 GrouperAntwoord grouper_output      = new GrouperAntwoord();
                 grouper_output.LeesRequest(RequestNumber);
                                                             
@@ -230,7 +232,7 @@ namespace TorvoFen
             {
                 dtSpecialismenNZA                     = DataTabellen.dtAlgemeen("Select * from BSccSpecialisme order by SpecialismeCode");
             }
-            if (dtZorgTrajecten.Rows.Count == 0)
+            if (dtZorgTrajecten.Rows.Count == 0 || dtZorgTrajecten.Select("ZorgtrajectNummer = " + drZorgSubTraject["ZorgTrajectNummer"].ToString()).Length == 0)
             {
                 dtZorgTrajecten                     = DataTabellen.dtAlgemeen("Select * from BS" + Program.VestigingString + "Zorgtrajecten order by ZorgtrajectNummer");
             }
@@ -387,7 +389,7 @@ namespace TorvoFen
             return true;
         }
         
-        public static async void ControleerSubTrajectStartDatum (int Vestiging, int ZorgTrajectNummer)
+        public static async Task ControleerSubTrajectStartDatum (int Vestiging, int ZorgTrajectNummer)
         {
             DataTable Meldingen = new DataTable();
             Meldingen.Columns.Add(new DataColumn("Melding", typeof(string)));
@@ -466,7 +468,7 @@ namespace TorvoFen
         // ********************************************************************    
          public static async Task<bool> CreateZorgSubTrajecten(int ZorgTrajectNummer)
         {
-            ControleerSubTrajectStartDatum(Program.Vestiging,ZorgTrajectNummer);
+            await ControleerSubTrajectStartDatum(Program.Vestiging,ZorgTrajectNummer);
             string queryZT                       = "Select * from BS" + Program.VestigingString + "Zorgtrajecten ";
             if (ZorgTrajectNummer != 0) queryZT   += " where ZorgtrajectNummer = " + ZorgTrajectNummer.ToString();
             DataTable dtZorgTrajecten             = DataTabellen.dtAlgemeen(queryZT,1);
@@ -484,7 +486,7 @@ namespace TorvoFen
                     // -------------------------------------------------------
                     // BepaalZorgSubtraject
                     // -------------------------------------------------------
-                    BepaalZorgActiviteitenBijZorgSubTraject(ZorgTrajectNummer,ZorgSubTrajectStartDatum);
+                    BepaalZorgActiviteitenBijZorgSubTraject(Convert.ToInt32(dtZorgTrajecten.Rows[i]["ZorgtrajectNummer"]),ZorgSubTrajectStartDatum);
                     DateTime ZorgSubTrajectEindDatum = ZorgSubTrajectStartDatum + new TimeSpan(364, 0, 0, 0);
                     DateTime MaxEindDatumZorgSubTraject = ZorgSubTrajectStartDatum + new TimeSpan(364, 0, 0, 0);
                     if (ZorgSubTrajectStartDatum >= new DateTime(2015,01,01))
@@ -502,7 +504,7 @@ namespace TorvoFen
                             DateTime AfsluitDatum;
                             AfsluitDatumZorgSubTraject(dtZorgActiviteiten.Rows[j]["ZorgActiviteitCode"].ToString(), Convert.ToDateTime(dtZorgActiviteiten.Rows[j]["BehandelingDatum"]), 
                                                        ZorgType, ZorgSubTrajectEindDatum, out Afsluitreden0, out AfsluitDatum);
-                            if (Afsluitreden0 == "06" || Afsluitreden0 == "08" && AfsluitReden ==  "10")
+                            if (Afsluitreden0 == "06" || Afsluitreden0 == "08" && AfsluitReden ==  "12")
                             {
                                 AfsluitReden         = Afsluitreden0;
                             }
@@ -592,7 +594,7 @@ namespace TorvoFen
                     }
                     ZorgSubTrajectStartDatum        = ZorgSubTrajectEindDatum.AddDays(1);
                     ZorgType                        = 21;
-                    dtZorgActiviteiten              = BepaalZorgActiviteitenBijZorgSubTraject(ZorgTrajectNummer, ZorgSubTrajectStartDatum);
+                    dtZorgActiviteiten              = BepaalZorgActiviteitenBijZorgSubTraject(Convert.ToInt32(dtZorgTrajecten.Rows[i]["ZorgtrajectNummer"]), ZorgSubTrajectStartDatum);
                     if (dtZorgActiviteiten.Rows.Count == 0)
                     {
                         // Geef een datum in de toekomst, anders blijft de loop eindeloos gaan
@@ -600,7 +602,7 @@ namespace TorvoFen
                     }
                 }    
             }
-            ControleerSubTrajectStartDatum(Program.Vestiging, ZorgTrajectNummer);
+            await ControleerSubTrajectStartDatum(Program.Vestiging, ZorgTrajectNummer);
             return true;
         }
 

@@ -96,7 +96,7 @@ namespace TorvoFen
                     Excel.ExportdtNaarCSV(Filename + ".csv", dtFoutmeldingen, true, ';');
                 }
                 else if (ZorgTrajectNummer == 0) {
-                    FoutmeldingPresenteer(await RunNummer());
+                    await FoutmeldingPresenteer(await RunNummer());
                 }
                 else {
                     if (dtFoutmeldingen.Rows.Count > 0) {
@@ -105,7 +105,7 @@ namespace TorvoFen
                             Foutmelding = Foutmelding + "\r\n" + dtFoutmeldingen.Rows[Foutmel]["Foutmelding"].ToString();
                         }
                         ZendatixMessageBoxNew.Show(Foutmelding, "");
-                        FoutmeldingBewaar();
+                        await FoutmeldingBewaar();
                     }
                 }
                 return true;
@@ -177,7 +177,7 @@ namespace TorvoFen
             dtFoutmeldingen.Rows.Add(NieuweRij);
         }
 
-        private static async void FoutmeldingBewaar() {
+        private static async Task FoutmeldingBewaar() {
             if (dtFoutmeldingen.Rows.Count == 0) return;
             string TekstIntoClip = "Insert into BS" + Program.VestigingString + "ZorgSubTrajectenFoutmeldingen (FoutmeldingNummer, Foutmelding, ZorgTrajectNummer, ZorgSubTrajectNummer, RunNummer) values ";
             for(int Teller = 0; Teller < dtFoutmeldingen.Rows.Count; Teller++) {
@@ -201,12 +201,12 @@ namespace TorvoFen
             dtFoutmeldingen.Clear();
         }
 
-        private static async void FoutmeldingPresenteer(int RunNummerToPresent) {
+        private static async Task FoutmeldingPresenteer(int RunNummerToPresent) {
             if ((await RunNummer()) != RunNummerToPresent) {
                 ZendatixMessageBoxNew.Show("Nog te programmeren");
                 return;
             }
-            FoutmeldingBewaar();
+            await FoutmeldingBewaar();
             DataTable dtFoutmeldingen = await DataTabellen.dtAlgemeenAsync("Select Foutmelding.*, ZorgSubTraject.*, ZorgTraject.HoofdDiagnoseCode " +
                 " from BS" + Program.VestigingString + "ZorgSubTrajectenFoutmeldingen as Foutmelding " +
                 " left outer join " +
@@ -242,16 +242,20 @@ namespace TorvoFen
                 DataTable dtZorgTrajectenNietGesloten = DataTabellen.dtAlgemeen("Select * from BS" + Program.VestigingString + "Zorgtrajecten where ZorgTrajectNummer = " + ZorgTrajectNummer.ToString());
                 if (dtZorgTrajectenNietGesloten.Rows.Count > 0 && dtZorgTrajectenNietGesloten.Rows[0]["ZorgTrajectEindDatum"].ToString() != "") return false;
                 await clZorgSubTrajectenInitialize(true);
+                await clZorgSubTrajectenInitialize(false);
                 // The cache is reloaded and the lookup retried only while this flag is false. This
-                // stops the method from calling itself endlessly.
+                // stops the method from calling itself endlessly; the flag is cleared again once
+                // the retry has found the trajectory or given up.
                 if (!CreateZorgSubTrajectenPrivateHerhaling) {
                     CreateZorgSubTrajectenPrivateHerhaling = true;
                     return await CreateZorgSubTrajectenPrivate(ZorgTrajectNummer, PatientNummer);
                 }
+                CreateZorgSubTrajectenPrivateHerhaling = false;
                 ZendatixMessageBoxNew.Show("Zorgtraject niet gevonden, dit kan zijn omdat einddatum is ingevuld. Wis de einddatum en gebruik menu optie help/ververs stambestanden, en probeer het opnieuw," +
                     " blifjt deze melding komen neem dan contact op met Zendatix Consultancy");
                 return false;
             }
+            CreateZorgSubTrajectenPrivateHerhaling = false;
             DataTable dtZorgSubTrajecten = await DataTabellen.dtAlgemeenAsync("Select * from BS" + Program.VestigingString + "ZorgSubTrajecten where ZorgTrajectNummer = " + ZorgTrajectNummer.ToString() + " order by ZorgSubtrajectStartDatum, ZorgSubTrajectNummer");
             DataTable dtZorgactiviteitenTraject = await DataTabellen.dtAlgemeenAsync("Select * from BS" + Program.VestigingString + "Behandelingen" +
                 " where ZorgTraject = " + ZorgTrajectNummer.ToString() + " and NegeerZorgActiviteit = false" +

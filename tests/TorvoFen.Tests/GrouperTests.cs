@@ -76,6 +76,9 @@ namespace TorvoFen.Tests
             Assert.Equal(2, Opgeslagen.Descendants().Count(e => e.Name.LocalName == "zorgactiviteit"));
             Assert.Equal(RequestNumber.ToString(), Attribuut(XDocument.Load(Bestand), "id", "extension"));
             File.Delete(Bestand);
+
+            int Later = EersteZorgSubTraject(Patient(), "0310", "25", Start);
+            Assert.True(Form1.GrouperRequestMaken(Later, true, "").Result > 0, Meldingen());
         }
 
         [Fact]
@@ -159,6 +162,22 @@ namespace TorvoFen.Tests
         }
 
         [Fact]
+        public void AanbiedenGrouper_ZonderEinddatum_MaaktDeZorgSubTrajectenOokVanEenNieuwZorgtraject()
+        {
+            EersteZorgSubTraject(Patient(), "0310", "25", Start);
+            int Pat = Patient();
+            int ZT = Traject(Pat, Start, "0310", "25", (1, ZorgActiviteit(1)));
+            int ZSTNummer = Nummer();
+            Voeg("BS02ZorgSubTrajecten", new { ZorgSubTrajectNummer = ZSTNummer, ZorgTrajectNummer = ZT, PatientNummer = Pat, SpecialismeCode = "0310",
+                ZorgSubTrajectStartDatum = Start, ZorgSubTrajectEindDatumPrognose = Start.AddDays(89), ZorgSubTrajectAfsluitReden = 8, ZorgSubTrajectZorgType = 11, ZorgSubTrajectDiagnoseCode = "25" });
+
+            Assert.True(Form1.AanbiedenGrouper(ZSTNummer, true).Result, Meldingen());
+
+            Assert.DoesNotContain("Zorgtraject niet gevonden", Meldingen());
+            Assert.Equal(Start.AddDays(89), ZST(ZSTNummer)["ZorgSubTrajectEindDatum"]);
+        }
+
+        [Fact]
         public void GrouperFout_KomtInZorgSubTrajectError()
         {
             int ZSTNummer = EersteZorgSubTraject(Patient(), "0310", "0", Start);
@@ -192,10 +211,18 @@ namespace TorvoFen.Tests
             int SubTraject = Nummer();
             Zet("BS02ZorgSubTrajecten", "SubTraject", SubTraject, "ZorgSubTrajectNummer", ZSTNummer);
             Voeg("BS02ConversieZorgactiviteiten", new { SubTraject });
+            int Pat = Patient();
+            int Leeg = Nummer();
+            Voeg("BS02ZorgSubTrajecten", new { ZorgSubTrajectNummer = Leeg, ZorgTrajectNummer = Traject(Pat, Start, "0310", "25"), PatientNummer = Pat, SpecialismeCode = "0310",
+                ZorgSubTrajectStartDatum = Start, ZorgSubTrajectEindDatumPrognose = Start.AddDays(89), ZorgSubTrajectDiagnoseCode = "25", SubTraject = Leeg });
+            Voeg("BS02ConversieZorgactiviteiten", new { SubTraject = Leeg });
 
             GrouperBeterSys.BerekenGrouper2015();
 
             Assert.Equal("D031002500", Rijen("BS02ConversieZorgactiviteiten", "SubTraject", SubTraject)[0]["GrouperDeclaratieCode"]);
+            XDocument Request = XDocument.Parse(Rijen("BS02GrouperRequests", "ZorgSubTrajectNummer", ZSTNummer).Last()["Request"].ToString());
+            Assert.True(string.CompareOrdinal(Attribuut(Request, "high", "value"), Attribuut(Request, "low", "value")) >= 0);
+            Assert.NotEqual("", Rijen("BS02ConversieZorgactiviteiten", "SubTraject", Leeg)[0]["GrouperError"].ToString());
             Assert.Contains("Testaanlevering doorlopen", Meldingen());
         }
     }

@@ -56,7 +56,7 @@ namespace TorvoFen.Tests
         {
             DataRow[] ZST = TweeZorgSubTrajecten();
 
-            GrouperBeterSys.ControleerSubTrajectStartDatum(Program.Vestiging, (int)ZST[0]["ZorgTrajectNummer"]);
+            GrouperBeterSys.ControleerSubTrajectStartDatum(Program.Vestiging, (int)ZST[0]["ZorgTrajectNummer"]).Wait();
 
             Assert.Equal(Start.AddDays(90), Rijen("BS02ZorgSubTrajecten", "ZorgSubTrajectNummer", ZST[1]["ZorgSubTrajectNummer"])[0]["ZorgSubTrajectStartDatum"]);
         }
@@ -67,7 +67,7 @@ namespace TorvoFen.Tests
             DataRow[] ZST = TweeZorgSubTrajecten();
             Zet("BS02ZorgSubTrajecten", "ZorgSubTrajectFactuurNummer", 1, "ZorgSubTrajectNummer", ZST[1]["ZorgSubTrajectNummer"]);
 
-            GrouperBeterSys.ControleerSubTrajectStartDatum(Program.Vestiging, (int)ZST[0]["ZorgTrajectNummer"]);
+            GrouperBeterSys.ControleerSubTrajectStartDatum(Program.Vestiging, (int)ZST[0]["ZorgTrajectNummer"]).Wait();
 
             Assert.Equal(Start.AddDays(95), Rijen("BS02ZorgSubTrajecten", "ZorgSubTrajectNummer", ZST[1]["ZorgSubTrajectNummer"])[0]["ZorgSubTrajectStartDatum"]);
             Assert.Contains("ZorgSubTraject " + ZST[1]["ZorgSubTrajectNummer"] + " heeft een onjuiste startdatum, maar is al gefactureerd", Meldingen());
