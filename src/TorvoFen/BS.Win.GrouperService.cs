@@ -65,8 +65,6 @@ namespace TorvoFen
                         return 2;
                 }
             }
-            set { LengteDiagnoseCode = value; }
-
         }
         /// <summary>
         /// Starts as "0310" and is overwritten in _SchrijfZorgTraject from the sub-trajectory row.
@@ -182,7 +180,7 @@ namespace TorvoFen
             m_Document = new XmlDocument();
             m_Envelop = m_Document.CreateElement(m_FICRCode, m_Namespace);
 
-            XmlAttribute l_Attribute = (XmlAttribute)m_Document.CreateAttribute("xsi", "schemaLocation", "http://www.w3.org/2001/XMLSchema-instance");
+            XmlAttribute l_Attribute = m_Document.CreateAttribute("xsi", "schemaLocation", "http://www.w3.org/2001/XMLSchema-instance");
             // For example, this gives "urn:hl7-org:v3 ../schemas/FICR_IN900101NL04.xsd": the
             // namespace and a schema path relative to the output file, separated by a space as
             // xsi:schemaLocation requires.
@@ -215,15 +213,15 @@ namespace TorvoFen
             l_ProfielId.SetAttribute("extension", "4.0");
             m_Envelop.AppendChild(l_ProfielId);
 
-            XmlElement l_VorderingsCode = m_Document.CreateElement("processingCode", m_Namespace);
+            XmlElement l_VerwerkingsCode = m_Document.CreateElement("processingCode", m_Namespace);
             // Testing mode sends processing code "T" and production sends "P". Testing also forces
             // the AANSPRAAK value to true in _SchrijfDeclaratieSet.
-            l_VorderingsCode.SetAttribute("code", m_Testing ? "T" : "P");
-            m_Envelop.AppendChild(l_VorderingsCode);
+            l_VerwerkingsCode.SetAttribute("code", m_Testing ? "T" : "P");
+            m_Envelop.AppendChild(l_VerwerkingsCode);
 
-            XmlElement l_VorderingsModusCode = m_Document.CreateElement("processingModeCode", m_Namespace);
-            l_VorderingsModusCode.SetAttribute("code", "T");
-            m_Envelop.AppendChild(l_VorderingsModusCode);
+            XmlElement l_VerwerkingsModusCode = m_Document.CreateElement("processingModeCode", m_Namespace);
+            l_VerwerkingsModusCode.SetAttribute("code", "T");
+            m_Envelop.AppendChild(l_VerwerkingsModusCode);
 
             XmlElement l_AcceptatieAckCode = m_Document.CreateElement("acceptAckCode", m_Namespace);
             l_AcceptatieAckCode.SetAttribute("code", "NE");
@@ -296,13 +294,6 @@ namespace TorvoFen
             string SOAPAction = "getDeclaratieResult04";
             m_FICRCode = "FICR_IN900101NL04";
 
-            XmlWriterSettings l_Instellingen = new XmlWriterSettings();
-            l_Instellingen.Encoding = new UTF8Encoding(false);
-            l_Instellingen.Indent = true;
-            l_Instellingen.IndentChars = ("\t");
-            l_Instellingen.OmitXmlDeclaration = true;
-
-            StringBuilder l_Builder = new StringBuilder();
             if (RequestNumber == 0)
             {
 
@@ -358,7 +349,6 @@ namespace TorvoFen
             return a_Tekst.Replace("\\", "\\\\").Replace("'", "''");
         }
 
-        //Call _SchrijfDeclaratieSet
         protected void _SchrijfOrganisatie(XmlElement a_Target)
         {
             // The author device is identified by the UZI server certificate number and the
@@ -373,10 +363,10 @@ namespace TorvoFen
             XmlElement l_Participant = m_Document.CreateElement("participant", m_Namespace);
             XmlElement l_Apparaat = m_Document.CreateElement("AssignedDevice", m_Namespace);
 
-            XmlElement l_Gebruiker = m_Document.CreateElement("id", m_Namespace);
-            l_Gebruiker.SetAttribute("extension", m_GrouperCert);
-            l_Gebruiker.SetAttribute("root", "2.16.528.1.1007.3.2");
-            l_Apparaat.AppendChild(l_Gebruiker);
+            XmlElement l_ApparaatId = m_Document.CreateElement("id", m_Namespace);
+            l_ApparaatId.SetAttribute("extension", m_GrouperCert);
+            l_ApparaatId.SetAttribute("root", "2.16.528.1.1007.3.2");
+            l_Apparaat.AppendChild(l_ApparaatId);
 
             XmlElement l_Organisatie = m_Document.CreateElement("Organization", m_Namespace);
             XmlElement l_OrganisatieNummer = m_Document.CreateElement("id", m_Namespace);
@@ -402,13 +392,11 @@ namespace TorvoFen
             a_Target.AppendChild(l_ControlActProcess);
         }
 
-        //Call _SchrijfPatient
-        //Call _SchrijfZorgComponent
         protected void _SchrijfDeclaratieSet(XmlElement a_Target)
         {
-            XmlElement l_Org = m_Document.CreateElement("Declaratiedataset", m_Namespace);
-            l_Org.SetAttribute("classCode", "ADJUD");
-            l_Org.SetAttribute("moodCode", "RQO");
+            XmlElement l_DeclaratieSet = m_Document.CreateElement("Declaratiedataset", m_Namespace);
+            l_DeclaratieSet.SetAttribute("classCode", "ADJUD");
+            l_DeclaratieSet.SetAttribute("moodCode", "RQO");
 
 
             XmlElement l_Id = m_Document.CreateElement("id", m_Namespace);
@@ -416,16 +404,16 @@ namespace TorvoFen
             // The trajectory identifier is left-padded with zeros to ten characters. For example,
             // "123" becomes "0000000123"; longer values are kept as they are.
             l_Id.SetAttribute("extension", m_Traject.Identifier.PadLeft(10, '0'));
-            l_Org.AppendChild(l_Id);
+            l_DeclaratieSet.AppendChild(l_Id);
 
             XmlElement l_Code = m_Document.CreateElement("code", m_Namespace);
             l_Code.SetAttribute("codeSystem", "2.16.840.1.113883.2.4.3.27.15.1");
             l_Code.SetAttribute("code", "GROUPER");
-            l_Org.AppendChild(l_Code);
+            l_DeclaratieSet.AppendChild(l_Code);
 
             XmlElement l_StatusCode = m_Document.CreateElement("statusCode", m_Namespace);
             l_StatusCode.SetAttribute("code", "active");
-            l_Org.AppendChild(l_StatusCode);
+            l_DeclaratieSet.AppendChild(l_StatusCode);
 
             XmlElement l_Auteur = m_Document.CreateElement("author", m_Namespace);
             l_Auteur.SetAttribute("typeCode", "AUT");
@@ -436,7 +424,7 @@ namespace TorvoFen
             l_Agb.SetAttribute("extension", m_Instelling.AGBZNummer);
             l_AssignedOrganization.AppendChild(l_Agb);
             l_Auteur.AppendChild(l_AssignedOrganization);
-            l_Org.AppendChild(l_Auteur);
+            l_DeclaratieSet.AppendChild(l_Auteur);
 
             XmlElement l_Subject = m_Document.CreateElement("subject", m_Namespace);
             l_Subject.SetAttribute("typeCode", "SBJ");
@@ -444,7 +432,7 @@ namespace TorvoFen
 
             _SchrijfPatient(l_Subject);
 
-            l_Org.AppendChild(l_Subject);
+            l_DeclaratieSet.AppendChild(l_Subject);
 
             XmlElement l_Component = m_Document.CreateElement("component", m_Namespace);
             l_Component.SetAttribute("typeCode", "COMP");
@@ -452,7 +440,7 @@ namespace TorvoFen
 
             _SchrijfZorgComponent(l_Component, m_Traject);
 
-            l_Org.AppendChild(l_Component);
+            l_DeclaratieSet.AppendChild(l_Component);
 
             XmlElement l_SubjectOf = m_Document.CreateElement("subjectOf", m_Namespace);
             l_SubjectOf.SetAttribute("typeCode", "SUBJ");
@@ -509,8 +497,8 @@ namespace TorvoFen
                 l_ZACParameter.AppendChild(l_ZACWaarde);
                 l_SubjectOf.AppendChild(l_ZACParameter);
             }
-            l_Org.AppendChild(l_SubjectOf);
-            a_Target.AppendChild(l_Org);
+            l_DeclaratieSet.AppendChild(l_SubjectOf);
+            a_Target.AppendChild(l_DeclaratieSet);
         }
 
         protected void _SchrijfPatient(XmlElement a_Target)
@@ -552,10 +540,6 @@ namespace TorvoFen
             a_Target.AppendChild(l_Patient);
         }
 
-        //Call _SchrijfZorgActiviteit
-        //Call _SchrijfZorgTraject
-        //Call _SchrijfDiagnose
-        //Call _SchrijfAfsluiting
         protected void _SchrijfZorgComponent(XmlElement a_Target, GrouperZorgTraject a_Traject)
         {
             // Only a main trajectory gets priorityNumber 1. It is added to the component before
