@@ -47,8 +47,7 @@ namespace TorvoFen
         /// <summary>
         /// The number of digits a diagnosis code is zero-padded to depends on the specialism. For
         /// example, code 7 becomes "07" for 0310 and "007" for 0304. SpecialismeCode is only set in
-        /// _SchrijfZorgTraject, so the padding depends on that method having run first. The setter
-        /// ignores its value.
+        /// _SchrijfZorgTraject, so the padding depends on that method having run first.
         /// </summary>
         private int LengteDiagnoseCode
         {
@@ -61,7 +60,6 @@ namespace TorvoFen
                     default: return 2;
                 }
             }
-            set { ; }
         }
 
 
@@ -118,10 +116,10 @@ namespace TorvoFen
             att.Value = m_Namespace + " ../schemas/" + m_FICRCode + ".xsd";
             m_Envelop.SetAttributeNode(att);
 
-            XmlElement Id6 = m_Document.CreateElement("id", m_Namespace);
-            Id6.SetAttribute("extension", RequestNumber.ToString());
-            Id6.SetAttribute("root", "2.16.528.1.1007.3.3.4021.1.1");
-            m_Envelop.AppendChild(Id6);
+            XmlElement Id = m_Document.CreateElement("id", m_Namespace);
+            Id.SetAttribute("extension", RequestNumber.ToString());
+            Id.SetAttribute("root", "2.16.528.1.1007.3.3.4021.1.1");
+            m_Envelop.AppendChild(Id);
 
             XmlElement CreationTime = m_Document.CreateElement("creationTime", m_Namespace);
             CreationTime.SetAttribute("value", DateTime.Now.ToString("yyyyMMddHHmmss"));
@@ -149,13 +147,13 @@ namespace TorvoFen
             ProcessingCode.SetAttribute("code", m_Testing ? "T" : "P");
             m_Envelop.AppendChild(ProcessingCode);
 
-            XmlElement ProccessingModeCode = m_Document.CreateElement("processingModeCode", m_Namespace);
-            ProccessingModeCode.SetAttribute("code", "T");
-            m_Envelop.AppendChild(ProccessingModeCode);
+            XmlElement ProcessingModeCode = m_Document.CreateElement("processingModeCode", m_Namespace);
+            ProcessingModeCode.SetAttribute("code", "T");
+            m_Envelop.AppendChild(ProcessingModeCode);
 
-            XmlElement AccepAckCode = m_Document.CreateElement("acceptAckCode", m_Namespace);
-            AccepAckCode.SetAttribute("code", "NE");
-            m_Envelop.AppendChild(AccepAckCode);
+            XmlElement AcceptAckCode = m_Document.CreateElement("acceptAckCode", m_Namespace);
+            AcceptAckCode.SetAttribute("code", "NE");
+            m_Envelop.AppendChild(AcceptAckCode);
 
             XmlElement Receiver = m_Document.CreateElement("receiver", m_Namespace);
 
@@ -240,15 +238,6 @@ namespace TorvoFen
                 SOAPAction = "getDeclaratieResult03";
                 m_FICRCode = "FICR_IN900101NL03";
             }
-
-            var writerSettings = new XmlWriterSettings();
-            writerSettings.Encoding = new UTF8Encoding(false);
-            writerSettings.Indent = true;
-            writerSettings.IndentChars = "\t";
-            writerSettings.OmitXmlDeclaration = true;
-
-            StringBuilder sb = new StringBuilder();
-
 
             // A zero request number is replaced by the value read from the system table entry
             // "GrouperRequestNumber". This method does not increment or write back that value.
@@ -363,9 +352,9 @@ namespace TorvoFen
             XmlElement AanspraakZVW = m_Document.CreateElement("aanspraakZVW", m_Namespace);
             AanspraakZVW.SetAttribute("classCode", "OBS");
             AanspraakZVW.SetAttribute("moodCode", "EVN");
-            XmlElement AanspraakcZVWCode = m_Document.CreateElement("code", m_Namespace);
-            AanspraakcZVWCode.SetAttribute("codeSystem", "2.16.840.1.113883.2.4.3.27.15.1");
-            AanspraakcZVWCode.SetAttribute("code", "AANSPRAAK");
+            XmlElement AanspraakZVWCode = m_Document.CreateElement("code", m_Namespace);
+            AanspraakZVWCode.SetAttribute("codeSystem", "2.16.840.1.113883.2.4.3.27.15.1");
+            AanspraakZVWCode.SetAttribute("code", "AANSPRAAK");
             XmlElement AanspraakZVWValue = m_Document.CreateElement("value", m_Namespace);
 
             // bool.ToString gives "True" or "False". Lowercasing it gives the xs:boolean form that
@@ -380,7 +369,7 @@ namespace TorvoFen
                 AanspraakZVWValue.SetAttribute("value", aanspraakTrueFalse);
             }
 
-            AanspraakZVW.AppendChild(AanspraakcZVWCode);
+            AanspraakZVW.AppendChild(AanspraakZVWCode);
             AanspraakZVW.AppendChild(AanspraakZVWValue);
             SubjectOf.AppendChild(AanspraakZVW);
             DeclaratieSet.AppendChild(SubjectOf);
