@@ -309,7 +309,7 @@ namespace TorvoFen
                     HerhalingsDag = 120;
                 }
                 EindDatumBerekend = EindDatumBerekend.AddDays(HerhalingsDag);
-                DateTime LimietBeved = EindDatumBerekend;
+                DateTime LimietEindDatum = EindDatumBerekend;
 
                 VervolgSubTrajecten = false;
                 AfsluitReden = 12;
@@ -318,11 +318,11 @@ namespace TorvoFen
                     out VervolgSubTrajecten, out ZorgSubTrajectBevatZorgActiviteiten);
                 // A ZPK-5 extension may not push past the fixed limit. When it is cut back to the
                 // limit, closing reason 6 becomes 12.
-                if (EindDatumBerekend > LimietBeved) {
+                if (EindDatumBerekend > LimietEindDatum) {
                     if (AfsluitReden == 6) {
                         AfsluitReden = 12;
                     }
-                    EindDatumBerekend = LimietBeved;
+                    EindDatumBerekend = LimietEindDatum;
                 }
                 await ZetParametersZorgSubTraject(ZorgTrajectNummer, ZorgSubTrajectStartDatum, EindDatumBerekend, AfsluitReden, ZorgType);
             }
@@ -415,8 +415,8 @@ namespace TorvoFen
                 " where ZorgTrajectNummer = " + ZorgTrajectNummer.ToString()+ " Order by ZorgSubTrajectStartDatum, ZorgSubTrajectNummer");
             // An existing sub-trajectory counts as the same one when its start lies within 14 days
             // either side of the requested start. Otherwise a new row is inserted.
-            string LookupDatumDag1 = Convert.ToDateTime(StartDatumZorgSubTraject).AddDays(-14).ToShortDateString();
-            string LookupDatumDag2 = Convert.ToDateTime(StartDatumZorgSubTraject).AddDays(14).ToShortDateString();
+            string LookupDatumDag1 = StartDatumZorgSubTraject.AddDays(-14).ToShortDateString();
+            string LookupDatumDag2 = StartDatumZorgSubTraject.AddDays(14).ToShortDateString();
             DataRow[] RetrieveRows = dtZorgSubTrajecten.Select("ZorgSubTrajectStartDatum >= '" + LookupDatumDag1 + "' and ZorgSubTrajectStartDatum <= '" + LookupDatumDag2 + "'");
 
             int ZorgVraagCode = 0;
@@ -529,7 +529,7 @@ namespace TorvoFen
                     }
                     // Activities are queried in date order, so the first one past the end date
                     // means every later one is past it too. That is why the loop breaks here.
-                    if (Convert.ToDateTime(BehandelingDatumString) > EindDatumBerekend) {
+                    if (BehandelingsDatum > EindDatumBerekend) {
                         ZorgActiviteitenNaAfsluitDatum = true;
                         break;
                     }
@@ -550,17 +550,17 @@ namespace TorvoFen
                     if (Program.ToonDebugMededelingen) {
                         ZendatixMessageBoxNew.Show("SelectString: " + SelectString);
                     }
-                    DataRow[] drZangZorgActiviteit = dtZorgActiviteitenNZA.Select(SelectString);
-                    if (drZangZorgActiviteit.GetUpperBound(0) == -1) {
+                    DataRow[] drZorgActiviteitNZA = dtZorgActiviteitenNZA.Select(SelectString);
+                    if (drZorgActiviteitNZA.GetUpperBound(0) == -1) {
                         Foutmelding("ZorgActiviteit " + ZorgActiviteitCode + " in zorgtraject " + ZorgTrajectNummer.ToString() + " bij patientnummer " + dtZorgactiviteitenTraject.Rows[0]["PatientNummer"].ToString() + " niet gevonden", ZorgTrajectNummer, 0, Convert.ToInt32(dtZorgactiviteitenTraject.Rows[ZorgActiviteiten]["PatientNummer"]));
                         continue;
                     }
                     // An activity whose code has ZPK_Code 5 extends the end to 42 days after that
                     // treatment. If that would pass start + 119, the end is capped there, later
                     // activities are handed to a follow-up period, and the loop stops.
-                    if (drZangZorgActiviteit[0]["ZPK_Code"].ToString() == "5") {
+                    if (drZorgActiviteitNZA[0]["ZPK_Code"].ToString() == "5") {
                         //Gewoon 42 dagen erbij tellen
-                        EindDatumBerekend = Convert.ToDateTime(BehandelingDatumString).AddDays(42);
+                        EindDatumBerekend = BehandelingsDatum.AddDays(42);
                         if (EindDatumBerekend > ZorgSubTrajectStartDatum.AddDays(119)) {
                             EindDatumBerekend = ZorgSubTrajectStartDatum.AddDays(119);
                             ZorgActiviteitenNaAfsluitDatum = true;
