@@ -306,8 +306,8 @@ namespace TorvoFen
             traject.Identifier   = drZorgSubTraject["ZorgSubTrajectNummer"].ToString();
             traject.ZorgTraject  = drZorgSubTraject["ZorgTrajectNummer"].ToString();
             
-            var strZorgTrajecten                  = dtZorgTrajecten.Select("ZorgtrajectNummer = " + traject.ZorgTraject)[0]["SpecialismeCode"].ToString();
-            if (dtSpecialismenNZA.Select("SpecialismeCode = '" + strZorgTrajecten + "'")[0]["SpecialismeZorgVraagVerplicht"].ToString() == "1")
+            var SpecialismeCodeZorgTraject        = dtZorgTrajecten.Select("ZorgtrajectNummer = " + traject.ZorgTraject)[0]["SpecialismeCode"].ToString();
+            if (dtSpecialismenNZA.Select("SpecialismeCode = '" + SpecialismeCodeZorgTraject + "'")[0]["SpecialismeZorgVraagVerplicht"].ToString() == "1")
             {
                 traject.ZorgVraagCode   = drZorgSubTraject["ZorgSubTrajectZorgvraagCode"].ToString();
             }
@@ -500,22 +500,22 @@ namespace TorvoFen
                     {
                         if (ZorgSubTrajectEindDatum > Convert.ToDateTime(dtZorgActiviteiten.Rows[j]["BehandelingDatum"]))
                         {
-                            string Afsluitreden0;
+                            string AfsluitRedenZorgActiviteit;
                             DateTime AfsluitDatum;
                             AfsluitDatumZorgSubTraject(dtZorgActiviteiten.Rows[j]["ZorgActiviteitCode"].ToString(), Convert.ToDateTime(dtZorgActiviteiten.Rows[j]["BehandelingDatum"]), 
-                                                       ZorgType, ZorgSubTrajectEindDatum, out Afsluitreden0, out AfsluitDatum);
-                            if (Afsluitreden0 == "06" || Afsluitreden0 == "08" && AfsluitReden ==  "12")
+                                                       ZorgType, ZorgSubTrajectEindDatum, out AfsluitRedenZorgActiviteit, out AfsluitDatum);
+                            if (AfsluitRedenZorgActiviteit == "06" || AfsluitRedenZorgActiviteit == "08" && AfsluitReden ==  "12")
                             {
-                                AfsluitReden         = Afsluitreden0;
+                                AfsluitReden         = AfsluitRedenZorgActiviteit;
                             }
-                            if ((AfsluitDatum < ZorgSubTrajectEindDatum)  && Afsluitreden0 != "06") 
+                            if ((AfsluitDatum < ZorgSubTrajectEindDatum)  && AfsluitRedenZorgActiviteit != "06") 
                             {
                                 if (ZorgType == 11)              // Als het een eerste subtraject is
                                 {
                                     ZorgSubTrajectEindDatum = AfsluitDatum;
                                 }
                             }
-                            else if (Afsluitreden0 == "06")
+                            else if (AfsluitRedenZorgActiviteit == "06")
                             {
                                 ZorgSubTrajectEindDatum = AfsluitDatum;
                             }
