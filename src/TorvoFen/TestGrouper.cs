@@ -22,7 +22,7 @@ namespace TorvoFen
         {
             // PeilDatum = Peildatum waarin de berekening van het OHW voor het NHG wordt uitgevoerd. 
             // PeilDatum ook blijven gebruiken voor bepalen Zvw noodzaak
-            GrouperBeterSys.ZetPeilDatumZorgActiviteiten(Convert.ToDateTime(PeilDatum));
+            GrouperBeterSys.ZetPeilDatumZorgActiviteiten(PeilDatum);
             for (int i = 0; i < dtZorgSubTrajecten.Rows.Count; i++)
             {
                 DateTime StartDatum = Convert.ToDateTime(dtZorgSubTrajecten.Rows[i]["ZorgSubTrajectStartDatum"]);
@@ -195,15 +195,14 @@ namespace TorvoFen
                 }
                 else
                 {
-                    string Vestiging = Program.VestigingString;
                     // The new key comes from the system table counter named
                     // ZorgSubTrajectOHWNummer, not from an auto-increment column.
-                    int init = await BeterSysUtil.DataTabellen.HaalSysteemTabelIntOpNaam("ZorgSubTrajectOHWNummer");
-                    await BeterSysUtil.Formulieren.RunSQLAsync("Insert into BS" + Vestiging + "ZorgSubTrajectenOHW " +
+                    int ZorgSubTrajectOHWNummer = await BeterSysUtil.DataTabellen.HaalSysteemTabelIntOpNaam("ZorgSubTrajectOHWNummer");
+                    await BeterSysUtil.Formulieren.RunSQLAsync("Insert into BS" + Program.VestigingString + "ZorgSubTrajectenOHW " +
                         "(ZorgSubTrajectOHWNummer, ZorgSubTrajectNummer, OHWPeilDatum, OHWDeclaratieCodeGrouper, OHWZorgproductGrouper, OHWBerekenDatum, OHWZorgSubTrajectZKV, OHWZorgSubTrajectZKVNaam, " +
                          "OHWHonorarium, OHWKosten, OHWPatientNummer, OHWFactuurDatum, OHWZKVContractGroep,  " +
                          "ZorgSubTrajectStartDatum, ZorgSubTrajectEindDatum, ZorgSubTrajectOHWDefaultPrijs, OHWZorgSubTrajectArts) values (" +
-                         init.ToString() + "," + drZorgSubTraject["ZorgSubTrajectNummer"]?.ToString() + "," + ZendatixMySql.MaakMySqlDatum(PeilDatum) + "," +
+                         ZorgSubTrajectOHWNummer.ToString() + "," + drZorgSubTraject["ZorgSubTrajectNummer"]?.ToString() + "," + ZendatixMySql.MaakMySqlDatum(PeilDatum) + "," +
                           " '" + SqlTekst(DeclaratieCode) + "', '" + SqlTekst(ZorgProductCode) + "', " + ZendatixUtil.ZendatixMySql.MaakMySqlDatumTijd(DateTime.Now, true) + ", " +
                          ZKV.ToString() + ", '" + SqlTekst(dtZorgSubTrajecten.Rows[i]["ZKVRoepnaam"].ToString()) + "'," +
                         Honorarium.ToString() + ", " + Kosten.ToString() + ", " + dtZorgSubTrajecten.Rows[i]["PatientNummer"].ToString() + "," + Factuurdatum + "," +
@@ -224,14 +223,14 @@ namespace TorvoFen
             }
             else
             {
-                clFastReportMeldingen c = new clFastReportMeldingen()
+                clFastReportMeldingen Rapport = new clFastReportMeldingen()
                 {
                     pubRapportTitel = "Foutmeldingen OHW berekening",
                     pubShowModal = false,
 
                     pubListMeldingen = Foutmeldingen
                 };
-                c.ToonMeldingen();
+                Rapport.ToonMeldingen();
             }
         }
 
@@ -250,9 +249,9 @@ namespace TorvoFen
             // The base address is taken from the first row of dtVestiging; the request number and
             // branch are passed as query parameters.
             string url = Program.dtVestiging.Rows[0]["GrouperURL"].ToString() + "?id=" + RequestNumber.ToString() + "&vestiging=" + Program.Vestiging.ToString();
-            using (var webResponse = new WebClient())
+            using (var webClient = new WebClient())
             {
-                return webResponse.DownloadString(url);
+                return webClient.DownloadString(url);
             }
         }
 
