@@ -47,7 +47,6 @@ namespace TorvoFen
             }
             string PatientNummer = drZorgSubTraject[0]["PatientNummer"].ToString();
             string RegelOmschrijving = "PatientNummer " + PatientNummer;
-            DateTime VAPPeildatum = Program.PeilDatumZorgActiviteiten;
             string ConnectString = DataTabellen.ConnectString(1, false);
             string VestigingString = Vestiging.ToString().PadLeft(2, '0');
             char Geslacht = 'v';
@@ -109,24 +108,24 @@ namespace TorvoFen
                 return false;
             }
 
-            int IDMyRequest = await GrouperBeterSys.CreateGrouperRequest(Vestiging, ConnectString, AcceptatieOmgeving, drZorgSubTraject[0],
+            int RequestNumber = await GrouperBeterSys.CreateGrouperRequest(Vestiging, ConnectString, AcceptatieOmgeving, drZorgSubTraject[0],
                 dtSubTraject, Leeftijd, Geslacht,
                 Convert.ToInt32(drZorgSubTraject[0]["SpecialismeCode"]), dtVestiging, true);
-            if (IDMyRequest == 0)
+            if (RequestNumber == 0)
             {
                 pubListMessages.Add(RegelOmschrijving + " Procedure afgebroken, grouper requestnummer is 0");
                 return false;
             }
 
             string url = dtVestiging.Rows[0]["GrouperURL"].ToString() +
-                "index.php?id=" + IDMyRequest.ToString() + "&vestiging=" + Program.Vestiging.ToString();
+                "index.php?id=" + RequestNumber.ToString() + "&vestiging=" + Program.Vestiging.ToString();
 
             using (WebClient webClient = new WebClient())
             {
                 webClient.DownloadString(url);
             }
 
-            return await VerwerkGrouperResponse(IDMyRequest);
+            return await VerwerkGrouperResponse(RequestNumber);
         }
 
         public static async Task<bool> VerwerkGrouperResponse(int RequestNumber)
