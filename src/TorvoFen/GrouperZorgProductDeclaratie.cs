@@ -48,8 +48,7 @@ namespace TorvoFen
         {
             foreach (XmlNode l_Node in a_Element.ChildNodes)
             {
-                string l_Name = l_Node.Name;
-                switch (l_Name)
+                switch (l_Node.Name)
                 {
                     case "code":
                         if (l_Node.InnerText != "" || l_Node.OuterXml != "")
@@ -84,7 +83,7 @@ namespace TorvoFen
                     case "derivedFrom4":
                         // Any occurrence of the text true in the inner XML sets the claim. It is
                         // never set back to false.
-                        if (l_Node.InnerXml.ToString().IndexOf("true") > -1)
+                        if (l_Node.InnerXml.IndexOf("true") > -1)
                         {
                             m_AanspraakZVW = true;
                         }
