@@ -242,12 +242,12 @@ namespace TorvoFen
                 DataTable dtZorgTrajectenNietGesloten = DataTabellen.dtAlgemeen("Select * from BS" + Program.VestigingString + "Zorgtrajecten where ZorgTrajectNummer = " + ZorgTrajectNummer.ToString());
                 if (dtZorgTrajectenNietGesloten.Rows.Count > 0 && dtZorgTrajectenNietGesloten.Rows[0]["ZorgTrajectEindDatum"].ToString() != "") return false;
                 await clZorgSubTrajectenInitialize(true);
-                await clZorgSubTrajectenInitialize(false);
                 // The cache is reloaded and the lookup retried only while this flag is false. This
                 // stops the method from calling itself endlessly; the flag is cleared again once
                 // the retry has found the trajectory or given up.
                 if (!CreateZorgSubTrajectenPrivateHerhaling) {
                     CreateZorgSubTrajectenPrivateHerhaling = true;
+                    await clZorgSubTrajectenInitialize(false);
                     return await CreateZorgSubTrajectenPrivate(ZorgTrajectNummer, PatientNummer);
                 }
                 CreateZorgSubTrajectenPrivateHerhaling = false;
